@@ -80,7 +80,7 @@ public static class Commands
     {
         Console.WriteLine("shown: " + string.Join(", ", Scenes.ui.Where(u => u.Value.gameObject.activeInHierarchy).Select(u => u.Key)));
         if (GameManager.instance != null)
-            Console.WriteLine($"state: {GameManager.instance.GetGameState()}, in game: {UIManager.IsGame()}, progress: {UIManager.instance.GetProgressBarValue():0.00}");
+            Console.WriteLine($"state: {GameManager.instance.GetGameState()}, in game: {UIManager.IsGame()}, progress: {UIManager.instance.GetProgressBarValue():0.00}, sky at {Live<Sky>().First().transform.position}");
         foreach (Basket b in Live<Basket>())
         {
             Console.Write($"{b.name} at {b.transform.position} turned {b.transform.rotation.eulerAngles}, "
