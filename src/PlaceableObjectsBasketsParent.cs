@@ -49,6 +49,7 @@ public class PlaceableObjectsBasketsParent : MonoBehaviour
     private void Start()
     {
         mainCamera = Camera.main;
+        targetPosition = transform.position;
         PlaceBaskets();
     }
 

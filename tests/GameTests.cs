@@ -113,10 +113,13 @@ public class GameTests
     [Fact]
     public void ADragScrollsTheTraysAndATapSelectsOne()
     {
-        Run("click start", "click level 1", "wait 0.1", "tap tray 1", "wait 0.4");
+        Run("click start", "click level 1");
+        Host.objects.First(g => g.name == "trays").transform.position = new Vector3(0, -1, 0);
+        Run("wait 0.1", "tap tray 1", "wait 0.4");
         Assert.Equal(-30, Tilt("tray 1"), 1);
+        AssertNear(new Vector3(0, -1, 0), Find<Transform>("trays").position);
         Run("press 900 300", "move 800 300", "wait 2", "release");
-        Assert.Equal(-100 * 20f / 1080, Find<Transform>("trays").position.x, 2);
+        AssertNear(new Vector3(-100 * 20f / 1080, -1, 0), Find<Transform>("trays").position);
         Run("tap tray 2", "wait 0.4");
         Assert.Equal(-30, Tilt("tray 2"), 1);
         Assert.Equal(-10, Tilt("tray 1"), 1);
