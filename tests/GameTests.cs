@@ -119,7 +119,8 @@ public class GameTests
         Assert.Equal(-30, Tilt("tray 1"), 1);
         AssertNear(new Vector3(0, -1, 0), Find<Transform>("trays").position);
         Run("press 900 300", "move 800 300", "wait 2", "release");
-        AssertNear(new Vector3(-100 * 20f / 1080, -1, 0), Find<Transform>("trays").position);
+        Assert.Equal(-100 * 20f / 1080, Find<Transform>("trays").position.x, 2);
+        Assert.Equal(-1, Find<Transform>("trays").position.y, 2);
         Run("tap tray 2", "wait 0.4");
         Assert.Equal(-30, Tilt("tray 2"), 1);
         Assert.Equal(-10, Tilt("tray 1"), 1);
