@@ -73,11 +73,11 @@ public class MainManager : MonoBehaviour
         _main.SetActive(true);
         _level.SetActive(false);
     }
-    public void OnClickLevel(int _level)
+    public void OnClickLevel(int level)
     {
         // Saved before loading scene 1 so the chosen level survives the scene change; LevelManager
         // reads it back in LoadData.
-        LevelManager.instance.level = _level;
+        LevelManager.instance.level = level;
         LevelManager.instance.SaveData();
         SceneManager.LoadScene(1);
 
@@ -88,14 +88,14 @@ public class MainManager : MonoBehaviour
     /// level starts a video and is only unlocked through the callback, so the player taps again to
     /// enter.
     /// </summary>
-    public void OnClickLevel7Or8(int _level)
+    public void OnClickLevel7Or8(int level)
     {
 
-        if (_level==6)
+        if (level==6)
         {
             if (PlayerPrefs.GetInt("levelLock7") == 1)
             {
-                LevelManager.instance.level = _level;
+                LevelManager.instance.level = level;
                 LevelManager.instance.SaveData();
                 SceneManager.LoadScene(1);
             }
@@ -106,11 +106,11 @@ public class MainManager : MonoBehaviour
             }
 
         }
-        if (_level == 7)
+        if (level == 7)
         {
             if (PlayerPrefs.GetInt("levelLock8") == 1)
             {
-                LevelManager.instance.level = _level;
+                LevelManager.instance.level = level;
                 LevelManager.instance.SaveData();
                 SceneManager.LoadScene(1);
             }
