@@ -52,6 +52,6 @@ public class PlaceableObjectsBasket : MonoBehaviour
     {
         // Fraction of items still in the tray: 6 of 8 left gives 0.75. Set items are reparented
         // under the crate, so this falls as the tray empties.
-        return (float) placeableObjectsParent.childCount / (float) initialPlaceableObjectsCount;
+        return (float) placeableObjectsParent.childCount / initialPlaceableObjectsCount;
     }
 }

@@ -62,7 +62,7 @@ public class PlaceableObjectsBasketsParent : MonoBehaviour
 
         for (int i = 0; i < transform.childCount; ++i)
         {
-            transform.GetChild(i).position = firstBasketPosition + (float)i * Vector3.right * 5f;
+            transform.GetChild(i).position = firstBasketPosition + i * Vector3.right * 5f;
         }
     }
 
