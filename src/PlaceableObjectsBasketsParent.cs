@@ -94,7 +94,7 @@ public class PlaceableObjectsBasketsParent : MonoBehaviour
         // Averages each tray's remaining fraction, and the bar gets 1 minus that. Two trays at 0.5
         // and 0 left average 0.25, giving a bar value of 0.75.
         totalCompletionPercent /= transform.childCount;
-        ElvoDex.UIManager.updateProgressBarDelegate?.Invoke(1f - totalCompletionPercent);
+        UIManager.updateProgressBarDelegate?.Invoke(1f - totalCompletionPercent);
     }
 
     private void ManageScrolling()
